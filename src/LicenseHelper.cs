@@ -426,7 +426,7 @@ public sealed class LicenseHelper
 		      normalized = normalized.Substring(0, 13);
 	    }
 	    // Hash text must add at least 7 characters, or Substring(16, 4) below throws.
-	    normalized += TextEncoder.Encode(BitConverter.GetBytes(LicenseHelper.ComputeKeyHash(normalized)));
+	    normalized += TextEncoder.EncodeBase32(BitConverter.GetBytes(LicenseHelper.ComputeKeyHash(normalized)));
 	    string[] parts = new string[9];
 	    parts[0] = normalized.Substring(0, 4);
 	    parts[1] = ResourceStrings.GetString(-194190894);

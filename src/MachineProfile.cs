@@ -1,3 +1,7 @@
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
 /// <summary>
 /// Machine profile names
 /// </summary>
@@ -20,4 +24,37 @@ public static class MachineProfile
 		ResourceStrings.GetString(-194190321),
 		ResourceStrings.GetString(-194190301)
 	};
+
+	/// <summary>
+	/// A stable id of this machine: the hex SHA-256 hash of the trimmed contents of the named files
+	/// that exist here
+	/// </summary>
+	public static string GetHardwareId()
+	{
+		StringBuilder facts = new StringBuilder();
+		foreach (string name in _names)
+		{
+			if (File.Exists(name))
+			{
+				facts.Append(File.ReadAllText(name).Trim());
+			}
+		}
+		return HexEncoding.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(facts.ToString())));
+	}
+
+	/// <summary>
+	/// The path separator of this machine
+	/// </summary>
+	public static char GetSeparatorChar()
+	{
+		return Path.DirectorySeparatorChar;
+	}
+
+	/// <summary>
+	/// The path separator of this machine as text
+	/// </summary>
+	public static string GetSeparator()
+	{
+		return GetSeparatorChar().ToString();
+	}
 }

@@ -13,6 +13,8 @@ internal sealed class Program
   {
   }
 
+  public static int Main(string[] args) => Program.Run(args);
+
   public static string GetVersion()
   {
     return Assembly.GetExecutingAssembly().GetName().Version.ToString(4);

@@ -1,0 +1,7 @@
+/// <summary>
+/// Request verbs
+/// </summary>
+public enum HttpVerb
+{
+	Post
+}
