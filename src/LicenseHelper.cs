@@ -252,7 +252,7 @@ public sealed class LicenseHelper
                   {
                       case 0:
                           actual = current.Category;
-                          expected = current.Category;
+                          expected = license.Category;
                           break;
                       case 1:
                           actual = current.Description;

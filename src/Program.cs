@@ -442,6 +442,14 @@ internal sealed class Program
         }
       }
     }
+    else if (action == ResourceStrings.GetString(-194198503))
+    {
+      result = registration.WriteSignedFile(licenseName, licenseName, subfolderPath);
+    }
+    else if (action == ResourceStrings.GetString(-194198524))
+    {
+      result = registration.VerifyFileContents(string.Empty, licenseName, subfolderPath);
+    }
     else
     {
       Program.Log(true, ResourceStrings.GetString(-194197498) + action + ResourceStrings.GetString(-194197463));
