@@ -47,6 +47,7 @@ public sealed class ProcessRunner
         Process proc = Process.Start(psi);
         string output = proc.StandardOutput.ReadToEnd();
         proc.StandardError.ReadToEnd();
+        proc.WaitForExit();
         int exVal = proc.ExitCode;
         proc.Close();
         return output;
@@ -206,7 +207,8 @@ public sealed class ProcessRunner
         if (bResult)
         {
             proc.BeginOutputReadLine();
-            proc.WaitForExit(10000);
+            if (proc.WaitForExit(10000))
+                proc.WaitForExit();
         }
 
         endTime = DateTime.Now;
@@ -267,6 +269,7 @@ public sealed class ProcessRunner
 
         process = new Process();
         process.StartInfo.RedirectStandardOutput = true;
+        process.StartInfo.RedirectStandardInput = true;
         process.StartInfo.FileName = fileName;
         process.StartInfo.UseShellExecute = false;
         process.StartInfo.Arguments = arguments;
