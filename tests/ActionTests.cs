@@ -46,7 +46,7 @@ public class ActionTests
 
         Assert.Equal(0, TestSupport.Run("-export", "-email", "buyer@example.com", "-pass", "label", "-key", "KEY1-KEY2", "-wd", dir).Code);
 
-        string request = Directory.GetFiles(dir).Single(file => !file.EndsWith(".xml"));
+        string request = Directory.GetFiles(dir, ResourceStrings.GetString(-194187952) + "*").Single();
         RsaKeyManager store = new RsaKeyManager();
         store.SetPrivateDirectory(dir);
         string json = store.DecryptMessage("buyer@example.com" + Suffix, File.ReadAllText(request), out string sender, true);

@@ -82,7 +82,7 @@ public class HelperTests
             Assert.Contains("first entry", shown);
             Assert.Contains("first entry" + ResourceStrings.GetString(-194189487), buffer.ReadLog(0));
             Assert.Contains("second entry", buffer.ReadLog(0));
-            Assert.Contains("second entry", File.ReadAllText(dir + "log-" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt"));
+            Assert.Contains("second entry", File.ReadAllText(dir + "log-" + DateTime.Now.ToString(ResourceStrings.GetString(-194186503)) + ".txt"));
             new LogFacade().ClearEntries();
             Assert.Equal(string.Empty, buffer.ReadLog(0));
         }

@@ -117,7 +117,7 @@ public class LicenseRuleTests
     public void ParseRestrictionsReadsEachIndexUntilTheFirstMissingOne()
     {
         ReportInfo licence = TestSupport.Licence("a@example.com");
-        LicenseHelper.SetRestriction(licence.Items, Name(-194188656), false, "h");
+        LicenseHelper.SetRestriction(licence.Items, Name(-194188656), false, "host-a");
         LicenseHelper.SetRestriction(licence.Items, Name(-194188585), false, "dropped");
 
         ReportInfo read = LicenseHelper.ReadLicense(LicenseHelper.SerializeLicenseFormatted(licence, true, Name(-194187810)));
@@ -126,7 +126,7 @@ public class LicenseRuleTests
         Assert.Equal(Name(-194188656), read.Items[1].Name);
         Assert.False(read.Items[0].Required);
         Assert.Equal(string.Empty, read.Items[0].Value);
-        Assert.Equal("h", read.Items[1].Value);
+        Assert.Equal("host-a", read.Items[1].Value);
         Assert.Equal(string.Empty, read.Region);
         Assert.Equal(1, read.Attempts);
     }
@@ -135,10 +135,10 @@ public class LicenseRuleTests
     public void JsonPathsSelectMembersArrayItemsAndRejectBrokenText()
     {
         JsonPathParser parser = new JsonPathParser();
-        Assert.Equal(JsonPathParser.ParseResult.Success, parser.Parse("{\"a\": {\"b\": \"x\"}, \"list\": [{\"n\": \"first\"}, {\"n\": \"second\"}], \"num\": 42}"));
+        Assert.Equal(JsonPathParser.ParseResult.Success, parser.Parse("{\"a\": {\"b\": \"inner\"}, \"list\": [{\"name\": \"first\"}, {\"name\": \"second\"}], \"num\": 42}"));
 
-        Assert.Equal("x", parser.SelectFirst("a.b"));
-        Assert.Equal("second", parser.SelectFirst("list[1].n"));
+        Assert.Equal("inner", parser.SelectFirst("a.b"));
+        Assert.Equal("second", parser.SelectFirst("list[1].name"));
         Assert.Equal(42, parser.SelectIntOrDefault("num", 0));
         Assert.False(parser.Exists("a.c"));
         Assert.Equal(string.Empty, parser.SelectFirstOrEmpty("missing"));

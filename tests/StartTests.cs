@@ -28,6 +28,7 @@ public class StartTests
         {
             Assert.Contains(ResourceStrings.GetString(id), run.Output);
         }
+        Assert.Equal(1, TestSupport.Run("-reg").Code);
     }
 
     [Fact]

@@ -12,7 +12,7 @@ public class UploadTests
         string dir = TestSupport.NewDir();
         TestSupport.Run("-reg", "-email", "buyer@example.com" + ResourceStrings.GetString(-194187835), "-wd", dir);
         TestSupport.Run("-export", "-email", "buyer@example.com", "-wd", dir);
-        string request = Directory.GetFiles(dir).Single(file => !file.EndsWith(".xml"));
+        string request = Directory.GetFiles(dir, ResourceStrings.GetString(-194187952) + "*").Single();
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
