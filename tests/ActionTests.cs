@@ -47,9 +47,7 @@ public class ActionTests
         Assert.Equal(0, TestSupport.Run("-export", "-email", "buyer@example.com", "-pass", "label", "-key", "KEY1-KEY2", "-wd", dir).Code);
 
         string request = Directory.GetFiles(dir, ResourceStrings.GetString(-194187952) + "*").Single();
-        RsaKeyManager store = new RsaKeyManager();
-        store.SetPrivateDirectory(dir);
-        string json = store.DecryptMessage("buyer@example.com" + Suffix, File.ReadAllText(request), out string sender, true);
+        string json = TestSupport.Store(dir).DecryptMessage("buyer@example.com" + Suffix, File.ReadAllText(request), out string sender, true);
         ReportInfo info = LicenseHelper.ReadLicense(json);
         Assert.Equal("buyer@example.com", sender);
         Assert.Equal("KEY1-KEY2", info.Reference);
@@ -62,9 +60,7 @@ public class ActionTests
     {
         string dir = TestSupport.NewDir();
         List<string> messages = new List<string>();
-        LicenseManager manager = TestSupport.Manager(dir, messages);
-        manager.Register("buyer@example.com");
-        manager.Register("buyer@example.com" + Suffix);
+        LicenseManager manager = TestSupport.Manager(dir, messages, "buyer@example.com", "buyer@example.com" + Suffix);
 
         Assert.Equal(1, manager.ActivateLicense("buyer@example.com", "buyer@example.com" + Suffix, "act.txt", "buyer@example.com", "label", manager.ProductCode));
         Assert.False(File.Exists(dir + "act.txt"));
@@ -73,9 +69,7 @@ public class ActionTests
         // What ActivateLicense writes once the key is verified.
         string json = LicenseHelper.CreateLicense("buyer@example.com", "label", "KEY1-KEY2");
         string file = TestSupport.Seal(dir, "buyer@example.com", "buyer@example.com" + Suffix, json, "act.txt");
-        RsaKeyManager store = new RsaKeyManager();
-        store.SetPrivateDirectory(dir);
-        ReportInfo info = LicenseHelper.ReadLicenseLenient(store.DecryptMessage("buyer@example.com" + Suffix, File.ReadAllText(file), out string sender, true));
+        ReportInfo info = LicenseHelper.ReadLicenseLenient(TestSupport.Store(dir).DecryptMessage("buyer@example.com" + Suffix, File.ReadAllText(file), out string sender, true));
         Assert.Equal("buyer@example.com", sender);
         Assert.Equal("buyer@example.com", info.Code);
         Assert.Equal("label", info.Label);
@@ -87,9 +81,7 @@ public class ActionTests
     {
         string dir = TestSupport.NewDir();
         List<string> messages = new List<string>();
-        LicenseManager manager = TestSupport.Manager(dir, messages);
-        manager.Register("owner@example.com");
-        manager.Register("vendor");
+        LicenseManager manager = TestSupport.Manager(dir, messages, "owner@example.com", "vendor");
         ReportInfo licence = TestSupport.Licence("owner@example.com");
         string fileName = manager.AppendExtension("owner@example.com");
         TestSupport.Seal(dir, "vendor", "owner@example.com", LicenseHelper.SerializeLicenseFull(licence, true), fileName);

@@ -20,9 +20,7 @@ public class LicenseRuleTests
     {
         string dir = TestSupport.NewDir();
         List<string> messages = new List<string>();
-        LicenseManager manager = TestSupport.Manager(dir, messages);
-        manager.Register("owner@example.com");
-        manager.Register("other@example.com");
+        LicenseManager manager = TestSupport.Manager(dir, messages, "owner@example.com", "other@example.com");
         ReportInfo expired = TestSupport.Licence("owner@example.com");
         expired.ArchivedUtc = DateTime.Now.ToUniversalTime().AddDays(-1);
 
@@ -166,8 +164,7 @@ public class LicenseRuleTests
     {
         string dir = TestSupport.NewDir();
         List<string> errors = new List<string>();
-        RsaKeyManager store = new RsaKeyManager();
-        store.SetPrivateDirectory(dir);
+        RsaKeyManager store = TestSupport.Store(dir);
         store.SetLogHandler((e, m) => errors.Add(m));
         store.GenerateKeyPair("one");
         store.GenerateKeyPair("two");

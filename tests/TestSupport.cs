@@ -42,13 +42,26 @@ internal static class TestSupport
         }
     }
 
-    /// <summary>A manager over dir whose messages are collected in messages.</summary>
-    public static LicenseManager Manager(string dir, List<string> messages, bool overwrite = false)
+    /// <summary>A manager over dir, with a key pair for each name, whose messages are collected in
+    /// messages.</summary>
+    public static LicenseManager Manager(string dir, List<string> messages, params string[] names)
     {
-        LicenseManager manager = new LicenseManager(new ActivationOptions { overwrite = overwrite, provider = new CommandArgs(true) });
+        LicenseManager manager = new LicenseManager(new ActivationOptions { provider = new CommandArgs(true) });
         manager.SetBasePath(dir);
         manager.SetCallback((isError, message) => messages.Add(message));
+        foreach (string name in names)
+        {
+            manager.Register(name);
+        }
         return manager;
+    }
+
+    /// <summary>A key store over dir.</summary>
+    public static RsaKeyManager Store(string dir)
+    {
+        RsaKeyManager store = new RsaKeyManager();
+        store.SetPrivateDirectory(dir);
+        return store;
     }
 
     /// <summary>A licence for name that this machine passes: valid since yesterday, with one
@@ -73,9 +86,7 @@ internal static class TestSupport
     /// <summary>Writes text encrypted for recipient and signed by sender, both registered in dir.</summary>
     public static string Seal(string dir, string sender, string recipient, string text, string fileName)
     {
-        RsaKeyManager store = new RsaKeyManager();
-        store.SetPrivateDirectory(dir);
-        File.WriteAllText(dir + fileName, store.EncryptMessage(sender, recipient, text, true, true, out _));
+        File.WriteAllText(dir + fileName, Store(dir).EncryptMessage(sender, recipient, text, true, true, out _));
         return dir + fileName;
     }
 }
