@@ -143,9 +143,13 @@ public sealed partial class JsonPathParser
         token.Start = start;
         token.End = end;
         token.ChildCount = 0;
-        // ignoreNextComma flips on each filled token, so inside an object strings alternate
-        // between key (Member) and value. Braces reset it to true, which makes the first string
-        // after '{' or '}' a key.
+        // ignoreNextComma flips on each filled token outside an array, so inside an object strings
+        // alternate between key (Member) and value. Braces and ']' reset it to true, which makes
+        // the first string after '{', '}' or ']' a key.
+        if (countOnly == 0 && myJPI.LastParent >= 0 && tokens_list[myJPI.LastParent].Kind == NodeKind.Array)
+        {
+            return;
+        }
         if (token.Kind == NodeKind.String && ignoreNextComma)
         {
             token.Kind = NodeKind.Member;
@@ -242,6 +246,10 @@ public sealed partial class JsonPathParser
             if (ch == '\\')
             {
                 myJPI.Position++;
+                if (myJPI.Position >= jsonString.Length)
+                {
+                    break;
+                }
                 switch (jsonString[myJPI.Position])
                 {
                     case '"':
@@ -287,6 +295,7 @@ public sealed partial class JsonPathParser
     public ParseResult ParseCounted(string js, out int count)
     {
         count = 0;
+        Reset();
         countOnly = 1;
         ParseResult result = parse(1, js);
         countOnly = 0;
@@ -297,6 +306,7 @@ public sealed partial class JsonPathParser
 
     public ParseResult Parse(string js)
     {
+        Reset();
         return parse(0, js);
     }
 
@@ -315,8 +325,8 @@ public sealed partial class JsonPathParser
         iLevelsDeep = 0;
         ignoreNextComma = true;
         jsonString = js;
-        // A new list is made on every parse, so tokens from an earlier call are dropped even
-        // though the cursor is not reset here.
+        // A new list is made on every parse, so tokens from an earlier call are dropped; the
+        // callers reset the cursor first.
         tokens_list = new List<JsonNode>();
 
         while (myJPI.Position < js.Length)
@@ -419,6 +429,10 @@ public sealed partial class JsonPathParser
                     if (ch == '}' && iLevelsDeep > 0)
                     {
                         iLevelsDeep--;
+                        ignoreNextComma = true;
+                    }
+                    if (ch == ']')
+                    {
                         ignoreNextComma = true;
                     }
                     break;
@@ -672,7 +686,7 @@ public sealed partial class JsonPathParser
             if (!pathFoundMatch)
             {
                 // Depth counts objects, so a member directly in the root object has level 0. A
-                // token at Depth 0 gives level -1, which indexes out of range below.
+                // token at Depth 0 gives level -1 and has no name, so it sets none below.
                 int level = current.Depth - 1;
                 if (lastLevel == -2)
                 {
@@ -696,7 +710,7 @@ public sealed partial class JsonPathParser
                 {
                     returnStringsList.Add(strToken);
                 }
-                if (current.Parent >= 0 && tokens_list[current.Parent].Kind == NodeKind.Array)
+                if (level >= 0 && current.Parent >= 0 && tokens_list[current.Parent].Kind == NodeKind.Array)
                 {
                     // Objects inside an array are counted so that name[x] can be matched
                     if (current.Kind == NodeKind.Object)
@@ -712,7 +726,7 @@ public sealed partial class JsonPathParser
                     charList[level] = strToken;
                     nameSet = true;
                 }
-                else if (current.Kind == NodeKind.Member)
+                else if (level >= 0 && current.Kind == NodeKind.Member)
                 {
                     charList[level] = strToken;
                     nameSet = true;
