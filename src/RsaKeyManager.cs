@@ -279,6 +279,11 @@ public sealed class RsaKeyManager
             ReportError(ResourceStrings.GetString(-194185890));
             return str;
         }
+        if (packedBytes.Length < 128)
+        {
+            ReportError(ResourceStrings.GetString(-194185890));
+            return str;
+        }
 
         var str4 = string.Empty;
         byte[] array2 = null;

@@ -142,7 +142,15 @@ public class LicenseRuleTests
         Assert.Equal(string.Empty, parser.SelectFirstOrEmpty("missing"));
         Assert.Equal(new List<string> { "b" }, parser.SelectValues("a"));
 
+        Assert.Equal(JsonPathParser.ParseResult.Success, parser.Parse("{\"list\": [\"x\", \"y\"], \"after\": \"z\"}"));
+        Assert.Equal("z", parser.SelectFirst("after"));
+        Assert.Equal(JsonPathParser.NodeKind.String, parser.GetNodes()[4].Kind);
+        JsonPathParser array = new JsonPathParser();
+        Assert.Equal(JsonPathParser.ParseResult.Success, array.Parse("[{\"a\": \"x\"}, 2]"));
+        Assert.Equal("x", array.SelectFirst("a"));
+
         Assert.Equal(JsonPathParser.ParseResult.JSON_ERROR_PART, new JsonPathParser().Parse("{\"a\": \"b\""));
+        Assert.Equal(JsonPathParser.ParseResult.JSON_ERROR_PART, new JsonPathParser().Parse("{\"a\": \"b\\"));
         Assert.Equal(JsonPathParser.ParseResult.JSON_ERROR_INVAL, new JsonPathParser().Parse("{\"a\": @}"));
         Assert.Equal(JsonPathParser.ParseResult.JSON_ERROR_INVAL, new JsonPathParser().Parse("{\"a\": [1}"));
     }
@@ -177,6 +185,10 @@ public class LicenseRuleTests
         Assert.Equal(string.Empty, store.DecryptMessage("one", message, out _, true));
         Assert.Equal(string.Empty, store.DecryptMessage("two", message.Replace(signature(message), signature(otherSignature)), out _, true));
         Assert.Contains(Name(-194185805), errors);
+
+        int data = message.IndexOf(Name(-194185423)) + Name(-194185423).Length;
+        string shortData = message.Substring(0, data) + "AAAA" + message.Substring(message.IndexOf(Name(-194185386), data));
+        Assert.Equal(string.Empty, store.DecryptMessage("two", shortData, out _, true));
     }
 
     [Fact]
