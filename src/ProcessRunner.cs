@@ -4,12 +4,13 @@ using System.IO;
 using System.Security;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 public sealed class ProcessRunner
 {
     public delegate void OutputHandler(bool isData, string line);
 
-    private static OutputHandler outputHandler;
+    private OutputHandler outputHandler;
     private DateTime startTime;
     private DateTime endTime;
     private Process process;
@@ -45,8 +46,9 @@ public sealed class ProcessRunner
         psi.RedirectStandardError = true;
         psi.RedirectStandardOutput = true;
         Process proc = Process.Start(psi);
+        Task<string> error = proc.StandardError.ReadToEndAsync();
         string output = proc.StandardOutput.ReadToEnd();
-        proc.StandardError.ReadToEnd();
+        error.Wait();
         proc.WaitForExit();
         int exVal = proc.ExitCode;
         proc.Close();
@@ -176,10 +178,11 @@ public sealed class ProcessRunner
         psi.WindowStyle = ProcessWindowStyle.Hidden;
         psi.FileName = ResourceStrings.GetString(-194186085);
         psi.Arguments = ResourceStrings.GetString(-194184235) + command;
-        psi.RedirectStandardOutput = true;
+        psi.RedirectStandardOutput = !useShellExecute;
         psi.CreateNoWindow = true;
         psi.UseShellExecute = useShellExecute;
-        psi.StandardOutputEncoding = Encoding.ASCII;
+        if (!useShellExecute)
+            psi.StandardOutputEncoding = Encoding.ASCII;
         proc.StartInfo = psi;
 
         proc.EnableRaisingEvents = true;
@@ -206,7 +209,8 @@ public sealed class ProcessRunner
 
         if (bResult)
         {
-            proc.BeginOutputReadLine();
+            if (!useShellExecute)
+                proc.BeginOutputReadLine();
             if (proc.WaitForExit(10000))
                 proc.WaitForExit();
         }
@@ -274,7 +278,6 @@ public sealed class ProcessRunner
         process.StartInfo.UseShellExecute = false;
         process.StartInfo.Arguments = arguments;
         process.StartInfo.CreateNoWindow = hideWindow;
-        process.EnableRaisingEvents = true;
         process.StartInfo.WorkingDirectory = workingDirectory;
 
         Logger.er(ResourceStrings.GetString(-194184678) + fileName + ResourceStrings.GetString(-194184645) + arguments);
@@ -302,6 +305,8 @@ public sealed class ProcessRunner
             process.OutputDataReceived += new DataReceivedEventHandler(OnOutputLine);
             process.Exited += new EventHandler(HandleProcessExit);
             process.BeginOutputReadLine();
+            // Raising events only now still reports an exit that came before the handler was added.
+            process.EnableRaisingEvents = true;
         }
 
         return bResult;
@@ -323,7 +328,7 @@ public sealed class ProcessRunner
 
     public bool WriteInput(string text)
     {
-        bool rVal = IsProcessActive();
+        bool rVal = isRunning;
         if (rVal)
         {
             process.StandardInput.Write(text);
@@ -333,7 +338,7 @@ public sealed class ProcessRunner
 
     public bool WriteInputLine(string text)
     {
-        bool rVal = IsProcessActive();
+        bool rVal = isRunning;
         if (rVal)
         {
             process.StandardInput.WriteLine(text);
@@ -343,7 +348,7 @@ public sealed class ProcessRunner
 
     public StreamWriter GetInputWriter()
     {
-        if (!IsProcessActive())
+        if (!isRunning)
             return null;
         return process.StandardInput;
     }
@@ -371,7 +376,10 @@ public sealed class ProcessRunner
         {
             Thread.Sleep(1);
             if (DateTime.Now.Subtract(starttime).TotalMilliseconds > timeoutMs)
+            {
                 bOk = false;
+                break;
+            }
         }
 
         Logger.er(ResourceStrings.GetString(-194184885) + bOk.ToString());
@@ -400,6 +408,8 @@ public sealed class ProcessRunner
 
         try
         {
+            // Waits for the rest of the output, which Close would otherwise drop.
+            process.WaitForExit();
             process.Close();
         }
         catch (Exception)

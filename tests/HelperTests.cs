@@ -41,6 +41,14 @@ public class HelperTests
             Assert.Equal(4, runner.Execute("exit 4"));
             Assert.StartsWith("captured" + ResourceStrings.GetString(-194189487), runner.CaptureOutput("echo captured"));
             Assert.Equal("pair" + "\n", runner.RunAndCapture("echo", "pair", Path.GetTempPath()));
+            Assert.Equal("done\n", runner.RunAndCapture("head -c 200000 /dev/zero >&2; echo", "done", Path.GetTempPath()));
+            string dir = TestSupport.NewDir();
+            runner.CaptureOutputWithShell("echo shell > " + dir + "shell.txt", true);
+            Assert.Equal("shell\n", File.ReadAllText(dir + "shell.txt"));
+            Task<string> capture = Task.Run(() => runner.CaptureOutput("sleep 1"));
+            Thread.Sleep(300);
+            Assert.False(runner.WriteInput("x"));
+            capture.Wait();
             Assert.Contains(ResourceStrings.GetString(-194186061) + "sh", log.ReadLog(0));
         }
         finally
@@ -62,6 +70,20 @@ public class HelperTests
         Assert.False(runner.IsProcessActive());
         Assert.False(runner.WaitForCompletion(10));
         Assert.Equal("typed line\n", File.ReadAllText(dir + "out.txt"));
+
+        ProcessRunner other = new ProcessRunner();
+        string last = null;
+        List<string> otherLines = new List<string>();
+        runner.SetOutputHandler((isData, line) => last = isData ? line : last);
+        other.SetOutputHandler((isData, line) => otherLines.Add(line));
+        Assert.True(runner.StartProcess("seq", "1 200000"));
+        Assert.True(SpinWait.SpinUntil(() => last == "200000", 10000));
+        Assert.Empty(otherLines);
+
+        Assert.True(other.StartProcess("sleep", "5"));
+        Stopwatch watch = Stopwatch.StartNew();
+        Assert.False(other.WaitForCompletion(200));
+        Assert.True(watch.ElapsedMilliseconds < 3000);
     }
 
     [Fact]
