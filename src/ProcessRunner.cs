@@ -58,7 +58,7 @@ public sealed class ProcessRunner
     public int RunHidden(string workingDirectory, string fileName, string arguments)
     {
         int exVal = 0;
-        Process proc = new Process();
+        using Process proc = new Process();
         ProcessStartInfo psi = new ProcessStartInfo();
         psi.WindowStyle = ProcessWindowStyle.Hidden;
         psi.FileName = fileName;
@@ -102,7 +102,7 @@ public sealed class ProcessRunner
     {
         int exVal = 0;
 
-        Process proc = new Process();
+        using Process proc = new Process();
         ProcessStartInfo psi = new ProcessStartInfo();
         if (!useShell)
         {
