@@ -60,12 +60,12 @@ throw new System.ArgumentNullException(ResourceStrings.GetString(-194185011));
 this.Writer=writer;
      }
      /// <summary>
-     /// No pattern is set here, so the path expands to an empty string at the first hour change and
-     /// the writer is closed.
+     /// The path is its own pattern, so it stays the same at each change of hour.
      /// </summary>
      public RollingFileTraceListener(string path,string name)
 : base(name)
      {
+this.pathPattern=path;
 this.currentPath=path;
      }
      public System.IO.TextWriter GetWriter()

@@ -107,6 +107,13 @@ public class HelperTests
             Assert.Contains("second entry", File.ReadAllText(dir + "log-" + DateTime.Now.ToString(ResourceStrings.GetString(-194186503)) + ".txt"));
             new LogFacade().ClearEntries();
             Assert.Equal(string.Empty, buffer.ReadLog(0));
+
+            RollingFileTraceListener fixedFile = new RollingFileTraceListener(dir + "fixed.txt", "fixed");
+            fixedFile.WriteLine("before the hour");
+            typeof(RollingFileTraceListener).GetField("lastCheckTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(fixedFile, DateTime.Now.AddHours(-2));
+            fixedFile.WriteLine("after the hour");
+            fixedFile.Close();
+            Assert.Contains("after the hour", File.ReadAllText(dir + "fixed.txt"));
         }
         finally
         {
