@@ -57,9 +57,10 @@ public sealed class BufferedTraceListener : TraceListener
 	{
 		// Close only empties the list; the listener stays usable, and later messages are still
 		// stored.
-		if (_lines != null)
+		if (_lines != null && _lock.WaitOne(2000, false))
 		{
 			_lines.Clear();
+			_lock.ReleaseMutex();
 		}
 	}
 
