@@ -213,11 +213,9 @@ public static class FileHelper
 
 		FileStream source = new FileStream(pathFrom, FileMode.Open, FileAccess.Read);
 
-		Stream destination = File.Open(pathTo, FileMode.Create);
-
 		using (source)
 		{
-			using (destination)
+			using (Stream destination = File.Open(pathTo, FileMode.Create))
 			{
 				// 20 * 512 = 10240 bytes per read.
 				byte[] buffer = new byte[20 * 512];
@@ -225,8 +223,7 @@ public static class FileHelper
 
 				do
 				{
-					// The copy continues only while a full 10240-byte block comes back; a shorter
-					// read, including 0 at the end of the file, ends it.
+					// The copy continues until a read returns 0 at the end of the file.
 					nread = source.Read(buffer, 0, 20 * 512);
 					if (nread > 0)
 					{
@@ -234,7 +231,7 @@ public static class FileHelper
 						// padded.
 						destination.Write(buffer, 0, nread);
 					}
-				} while (nread >= 20 * 512);
+				} while (nread > 0);
 			}
 		}
 
