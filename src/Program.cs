@@ -62,7 +62,7 @@ internal sealed class Program
     httpWebRequest.Method = ResourceStrings.GetString(-194197860);
     httpWebRequest.KeepAlive = true;
     httpWebRequest.Credentials = CredentialCache.DefaultCredentials;
-    Stream requestStream = httpWebRequest.GetRequestStream();
+    using Stream requestStream = httpWebRequest.GetRequestStream();
     string format = ResourceStrings.GetString(-194197879);
     foreach (string index in nvc.Keys)
     {
@@ -77,7 +77,7 @@ internal sealed class Program
     string s1 = string.Format(ResourceStrings.GetString(-194198207), (object) paramName, (object) file, (object) contentType);
     byte[] bytes3 = Encoding.UTF8.GetBytes(s1);
     requestStream.Write(bytes3, 0, bytes3.Length);
-    FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
+    using FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
     byte[] buffer = new byte[4096];
     int count;
     while ((count = fileStream.Read(buffer, 0, buffer.Length)) != 0)
@@ -92,6 +92,7 @@ internal sealed class Program
     {
       webResponse = httpWebRequest.GetResponse();
       str2 = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
+      webResponse.Close();
     }
     catch (Exception ex)
     {
