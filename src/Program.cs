@@ -317,13 +317,14 @@ internal sealed class Program
       }
       else
       {
-        // The folder is recomposed because the licence name may have changed just above.
+        // The folder is recomposed because the licence name may have changed just above. It holds
+        // the base path, which ActivateLicense puts in front of the name itself.
         folder = registration.ComposeFolder(licenseName);
         // An existing licence folder is left alone unless overwrite is set. In the upload branch,
         // a skipped activation keeps result 0, so the existing folder is still uploaded.
         if (!registration.FileExists(folder) || options.overwrite)
         {
-          result = registration.ActivateLicense(account, licenseName, folder, email.Trim().ToLower(), password.Trim().ToLower(), key);
+          result = registration.ActivateLicense(account, licenseName, folder.Substring(basePath.Length), email.Trim().ToLower(), password.Trim().ToLower(), key);
           if (result == 0)
             Program.Log(false, ResourceStrings.GetString(-194196906) + folder + ResourceStrings.GetString(-194196569));
         }
@@ -351,7 +352,7 @@ internal sealed class Program
       }
       result = 0;
       if (!registration.FileExists(folder) || options.overwrite)
-        result = registration.ActivateLicense(account, licenseName, folder, email.Trim().ToLower(), password.Trim().ToLower(), key);
+        result = registration.ActivateLicense(account, licenseName, folder.Substring(basePath.Length), email.Trim().ToLower(), password.Trim().ToLower(), key);
       else
         Program.Log(false, ResourceStrings.GetString(-194196860) + folder + ResourceStrings.GetString(-194196824));
       if (result == 0)
