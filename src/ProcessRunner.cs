@@ -408,9 +408,11 @@ public sealed class ProcessRunner
 
         try
         {
-            // Waits for the rest of the output, which Close would otherwise drop.
-            process.WaitForExit();
-            process.Close();
+            // Waits for the rest of the output, which Close would otherwise drop. The sender is the process
+            // that exited: the field may already hold the next one.
+            Process exited = (Process)sender;
+            exited.WaitForExit();
+            exited.Close();
         }
         catch (Exception)
         {
