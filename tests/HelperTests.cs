@@ -12,22 +12,6 @@ public class HelperTests
         return buffer;
     }
 
-    private static string Console(Action action)
-    {
-        TextWriter console = System.Console.Out;
-        StringWriter output = new StringWriter();
-        System.Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            System.Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     [Fact]
     public void ProcessRunnerRunsCommandsAndLogsThem()
     {
@@ -97,7 +81,7 @@ public class HelperTests
         Trace.Listeners.Add(file);
         try
         {
-            string shown = Console(() => new LogFacade().WriteEntry("first entry", false));
+            string shown = TestSupport.Console(() => new LogFacade().WriteEntry("first entry", false));
             Logger.em("second entry");
             file.Close();
 
@@ -139,8 +123,8 @@ public class HelperTests
     [Fact]
     public void ConsoleLogMarksMessagesWithTheirLevel()
     {
-        Assert.Equal(ResourceStrings.GetString(-194184904) + "plain" + Environment.NewLine, Console(() => ConsoleLog.WriteMessage(0, "plain")));
-        Assert.Equal(ResourceStrings.GetString(-194184920) + "2" + ResourceStrings.GetString(-194184737) + "deep" + Environment.NewLine, Console(() => ConsoleLog.WriteMessage(2, "deep")));
+        Assert.Equal(ResourceStrings.GetString(-194184904) + "plain" + Environment.NewLine, TestSupport.Console(() => ConsoleLog.WriteMessage(0, "plain")));
+        Assert.Equal(ResourceStrings.GetString(-194184920) + "2" + ResourceStrings.GetString(-194184737) + "deep" + Environment.NewLine, TestSupport.Console(() => ConsoleLog.WriteMessage(2, "deep")));
     }
 
     [Fact]
@@ -204,7 +188,7 @@ public class HelperTests
         JsonPathParser parser = new JsonPathParser();
         parser.Parse("{\"a\": [1, \"b\"]}");
 
-        string[] lines = Console(parser.PrintNodes).Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = TestSupport.Console(parser.PrintNodes).Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
 
         Assert.Equal(6, lines.Length);
         Assert.Contains(parser.GetErrorText((int)JsonPathParser.NodeKind.Array), lines[3]);

@@ -29,17 +29,26 @@ internal static class TestSupport
     /// <summary>Runs the program as the command line would and returns its code and output.</summary>
     public static (int Code, string Output) Run(params string[] args)
     {
-        TextWriter console = Console.Out;
+        int code = 0;
+        string output = Console(() => code = Program.Run(args));
+        return (code, output);
+    }
+
+    /// <summary>What action writes to the console.</summary>
+    public static string Console(Action action)
+    {
+        TextWriter console = System.Console.Out;
         StringWriter output = new StringWriter();
-        Console.SetOut(output);
+        System.Console.SetOut(output);
         try
         {
-            return (Program.Run(args), output.ToString());
+            action();
         }
         finally
         {
-            Console.SetOut(console);
+            System.Console.SetOut(console);
         }
+        return output.ToString();
     }
 
     /// <summary>A manager over dir, with a key pair for each name, whose messages are collected in
