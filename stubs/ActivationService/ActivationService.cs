@@ -28,8 +28,8 @@ internal static class ActivationService
     }
 
     /// <summary>
-    /// Reads the head and then the body, by its Content-Length or in chunks, answering an
-    /// expected 100-continue first.
+    /// Reads the head and then the body by its Content-Length, answering an expected 100-continue
+    /// first.
     /// </summary>
     private static string ReadRequest(NetworkStream stream)
     {
@@ -66,18 +66,6 @@ internal static class ActivationService
                 read += count;
             }
             body.Write(buffer, 0, read);
-        }
-        else if (headers.Contains("transfer-encoding: chunked"))
-        {
-            while (!Encoding.ASCII.GetString(body.ToArray()).EndsWith("\r\n0\r\n\r\n") && !Encoding.ASCII.GetString(body.ToArray()).StartsWith("0\r\n"))
-            {
-                int next = stream.ReadByte();
-                if (next < 0)
-                {
-                    break;
-                }
-                body.WriteByte((byte)next);
-            }
         }
         return head.ToString() + Encoding.UTF8.GetString(body.ToArray());
     }
