@@ -13,42 +13,34 @@ public sealed class BlockCipher
     /// <summary>
     /// Makes a random key and IV and sets them
     /// </summary>
-    public void fg(out byte[] newKey, out byte[] newIv)
+    public void GenerateKey(out byte[] newKey, out byte[] newIv)
     {
         newKey = RandomNumberGenerator.GetBytes(16);
         newIv = RandomNumberGenerator.GetBytes(16);
-        fg(newKey, newIv);
+        SetKey(newKey, newIv);
     }
 
     /// <summary>
     /// Sets the key and IV
     /// </summary>
-    public void fg(byte[] newKey, byte[] newIv)
+    public void SetKey(byte[] newKey, byte[] newIv)
     {
         key = (byte[])newKey.Clone();
         iv = (byte[])newIv.Clone();
     }
 
     /// <summary>
-    /// Takes the table on the encrypting side
+    /// Takes the table
     /// </summary>
-    public void fj(byte[] newTable)
+    public void SetTable(byte[] newTable)
     {
         table = (byte[])newTable.Clone();
     }
 
     /// <summary>
-    /// Takes the table on the decrypting side
-    /// </summary>
-    public void fi(byte[] newTable)
-    {
-        fj(newTable);
-    }
-
-    /// <summary>
     /// Encrypts
     /// </summary>
-    public void fh(uint number, byte[] plain, out byte[] cipher)
+    public void Encrypt(uint number, byte[] plain, out byte[] cipher)
     {
         using (Aes aes = Create(number))
         {
@@ -60,7 +52,7 @@ public sealed class BlockCipher
     /// Decrypts; a wrong key, table or number fails with a CryptographicException or gives other
     /// bytes
     /// </summary>
-    public void fg(uint number, byte[] cipher, out byte[] plain)
+    public void Decrypt(uint number, byte[] cipher, out byte[] plain)
     {
         using (Aes aes = Create(number))
         {

@@ -143,7 +143,7 @@ public sealed class RsaKeyManager
         byte[] key;
         byte[] IV;
         List<byte> keyMaterial = new List<byte>();
-        cipherPair.fg(out key, out IV);
+        cipherPair.GenerateKey(out key, out IV);
         keyMaterial.AddRange(key);
         keyMaterial.AddRange(IV);
 
@@ -161,9 +161,9 @@ public sealed class RsaKeyManager
                 return string.Empty;
         }
 
-        cipherPair.fj(table);
-        cipherPair.fg(key, IV);
-        cipherPair.fh(77621u, plainBytes, out encryptedData);
+        cipherPair.SetTable(table);
+        cipherPair.SetKey(key, IV);
+        cipherPair.Encrypt(77621u, plainBytes, out encryptedData);
 
         List<byte> packedBytes = new List<byte>();
         packedBytes.AddRange(encryptedKey);
@@ -341,9 +341,9 @@ public sealed class RsaKeyManager
             list4.CopyTo(16, array7, 0, 16);
             var cipher2 = new BlockCipher();
             byte[] plainBytes;
-            cipher2.fi(table);
-            cipher2.fg(array6, array7);
-            cipher2.fg(77621u, array4, out plainBytes);
+            cipher2.SetTable(table);
+            cipher2.SetKey(array6, array7);
+            cipher2.Decrypt(77621u, array4, out plainBytes);
             str = enc.GetString(plainBytes);
         }
         catch (Exception ex)

@@ -196,21 +196,21 @@ public class LicenseRuleTests
     {
         BlockCipher encrypting = new BlockCipher();
         byte[] table = new byte[16];
-        encrypting.fg(out byte[] key, out byte[] iv);
-        encrypting.fj(table);
-        encrypting.fh(77621u, new byte[] { 1, 2, 3 }, out byte[] cipher);
+        encrypting.GenerateKey(out byte[] key, out byte[] iv);
+        encrypting.SetTable(table);
+        encrypting.Encrypt(77621u, new byte[] { 1, 2, 3 }, out byte[] cipher);
 
         BlockCipher decrypting = new BlockCipher();
-        decrypting.fi(table);
-        decrypting.fg(key, iv);
-        decrypting.fg(77621u, cipher, out byte[] plain);
+        decrypting.SetTable(table);
+        decrypting.SetKey(key, iv);
+        decrypting.Decrypt(77621u, cipher, out byte[] plain);
         Assert.Equal(new byte[] { 1, 2, 3 }, plain);
 
-        decrypting.fg(new byte[16], iv);
+        decrypting.SetKey(new byte[16], iv);
         byte[] wrong = null;
         try
         {
-            decrypting.fg(77621u, cipher, out wrong);
+            decrypting.Decrypt(77621u, cipher, out wrong);
         }
         catch (System.Security.Cryptography.CryptographicException)
         {
