@@ -36,17 +36,17 @@ public static class Logger
 	}
 
 	/// <summary>
-	/// Report entry
+	/// Information entry
 	/// </summary>
-	public static void er(string message)
+	public static void Info(string message)
 	{
 		WriteEntry(message, false);
 	}
 
 	/// <summary>
-	/// Notice entry, for something that did not go as expected
+	/// Warning entry, for something that did not go as expected or a call that was refused
 	/// </summary>
-	public static void en(string message)
+	public static void Warning(string message)
 	{
 		Trace.TraceWarning(message);
 	}
@@ -54,16 +54,8 @@ public static class Logger
 	/// <summary>
 	/// Error entry
 	/// </summary>
-	public static void em(string message)
+	public static void Error(string message)
 	{
 		WriteEntry(message, true);
-	}
-
-	/// <summary>
-	/// Problem entry, for a call that was refused
-	/// </summary>
-	public static void ep(string message)
-	{
-		Trace.TraceWarning(message);
 	}
 }

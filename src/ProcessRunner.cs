@@ -65,7 +65,7 @@ public sealed class ProcessRunner
         psi.WorkingDirectory = workingDirectory;
         psi.Arguments = arguments;
         proc.StartInfo = psi;
-        Logger.er(ResourceStrings.GetString(-194186061) + fileName);
+        Logger.Info(ResourceStrings.GetString(-194186061) + fileName);
         startTime = DateTime.Now;
         proc.Start();
         
@@ -73,7 +73,7 @@ public sealed class ProcessRunner
             proc.WaitForExit();
 
         if (!proc.HasExited)
-            Logger.en(ResourceStrings.GetString(-194186074));
+            Logger.Warning(ResourceStrings.GetString(-194186074));
         
         if (proc.HasExited)
         {
@@ -83,12 +83,12 @@ public sealed class ProcessRunner
             }
             catch (Exception)
             {
-                Logger.en(ResourceStrings.GetString(-194184336));
+                Logger.Warning(ResourceStrings.GetString(-194184336));
             }
         }
 
         endTime = DateTime.Now;
-        Logger.er(ResourceStrings.GetString(-194184423) + endTime.Subtract(startTime).TotalMilliseconds.ToString(ResourceStrings.GetString(-194184393)) + ResourceStrings.GetString(-194184386) + exVal.ToString());
+        Logger.Info(ResourceStrings.GetString(-194184423) + endTime.Subtract(startTime).TotalMilliseconds.ToString(ResourceStrings.GetString(-194184393)) + ResourceStrings.GetString(-194184386) + exVal.ToString());
         
         return proc.ExitCode;
     }
@@ -116,7 +116,7 @@ public sealed class ProcessRunner
             psi.FileName = command;
         }
         proc.StartInfo = psi;
-        Logger.er(ResourceStrings.GetString(-194186061) + command);
+        Logger.Info(ResourceStrings.GetString(-194186061) + command);
         startTime = DateTime.Now;
         proc.Start();
         Thread.Sleep(100);
@@ -128,7 +128,7 @@ public sealed class ProcessRunner
             proc.WaitForExit(20000);
         
         if (!proc.HasExited)
-            Logger.en(ResourceStrings.GetString(-194186074));
+            Logger.Warning(ResourceStrings.GetString(-194186074));
         
         if (proc.HasExited)
         {
@@ -138,12 +138,12 @@ public sealed class ProcessRunner
             }
             catch (Exception)
             {
-                Logger.en(ResourceStrings.GetString(-194184336));
+                Logger.Warning(ResourceStrings.GetString(-194184336));
             }
         }
         
         endTime = DateTime.Now;
-        Logger.er(ResourceStrings.GetString(-194184423) + endTime.Subtract(startTime).TotalMilliseconds.ToString(ResourceStrings.GetString(-194184393)) + ResourceStrings.GetString(-194184386) + exVal.ToString());
+        Logger.Info(ResourceStrings.GetString(-194184423) + endTime.Subtract(startTime).TotalMilliseconds.ToString(ResourceStrings.GetString(-194184393)) + ResourceStrings.GetString(-194184386) + exVal.ToString());
 
         return exVal;
     }
@@ -161,7 +161,7 @@ public sealed class ProcessRunner
     protected void OnProcessExited(object sender, EventArgs e)
     {
         isCapturing = false;
-        Logger.er(ResourceStrings.GetString(-194184253));
+        Logger.Info(ResourceStrings.GetString(-194184253));
         if (outputHandler != null)
             outputHandler(false, string.Empty);
     }
@@ -190,7 +190,7 @@ public sealed class ProcessRunner
         proc.OutputDataReceived += new DataReceivedEventHandler(OnOutputDataReceived);
         isCapturing = false;
 
-        Logger.er(ResourceStrings.GetString(-194184200) + command);
+        Logger.Info(ResourceStrings.GetString(-194184200) + command);
         startTime = DateTime.Now;
         outputBuffer = string.Empty;
 
@@ -203,8 +203,8 @@ public sealed class ProcessRunner
         }
         catch (Exception exc)
         {
-            Logger.em(ResourceStrings.GetString(-194184297) + command);
-            Logger.em(exc.ToString());
+            Logger.Error(ResourceStrings.GetString(-194184297) + command);
+            Logger.Error(exc.ToString());
         }
 
         if (bResult)
@@ -216,7 +216,7 @@ public sealed class ProcessRunner
         }
 
         endTime = DateTime.Now;
-        Logger.er(ResourceStrings.GetString(-194184261) + endTime.Subtract(startTime).TotalMilliseconds.ToString(ResourceStrings.GetString(-194184393)) + ResourceStrings.GetString(-194184619));
+        Logger.Info(ResourceStrings.GetString(-194184261) + endTime.Subtract(startTime).TotalMilliseconds.ToString(ResourceStrings.GetString(-194184393)) + ResourceStrings.GetString(-194184619));
         return outputBuffer;
     }
 
@@ -264,7 +264,7 @@ public sealed class ProcessRunner
     {
         if (isRunning)
         {
-            Logger.ep(ResourceStrings.GetString(-194184637));
+            Logger.Warning(ResourceStrings.GetString(-194184637));
             return false;
         }
 
@@ -280,7 +280,7 @@ public sealed class ProcessRunner
         process.StartInfo.CreateNoWindow = hideWindow;
         process.StartInfo.WorkingDirectory = workingDirectory;
 
-        Logger.er(ResourceStrings.GetString(-194184678) + fileName + ResourceStrings.GetString(-194184645) + arguments);
+        Logger.Info(ResourceStrings.GetString(-194184678) + fileName + ResourceStrings.GetString(-194184645) + arguments);
         bool bResult = false;
         isRunning = true;
         try
@@ -290,8 +290,8 @@ public sealed class ProcessRunner
         }
         catch (Exception exc)
         {
-            Logger.em(ResourceStrings.GetString(-194184662) + fileName + ResourceStrings.GetString(-194184464) + arguments);
-            Logger.em(exc.ToString());
+            Logger.Error(ResourceStrings.GetString(-194184662) + fileName + ResourceStrings.GetString(-194184464) + arguments);
+            Logger.Error(exc.ToString());
             isRunning = false;
             bResult = false;
         }
@@ -301,7 +301,7 @@ public sealed class ProcessRunner
             endTime = DateTime.Now;
             startTime = endTime;
             isRunning = true;
-            Logger.er(ResourceStrings.GetString(-194184480));
+            Logger.Info(ResourceStrings.GetString(-194184480));
             process.OutputDataReceived += new DataReceivedEventHandler(OnOutputLine);
             process.Exited += new EventHandler(HandleProcessExit);
             process.BeginOutputReadLine();
@@ -319,7 +319,7 @@ public sealed class ProcessRunner
             string str = e.Data;
             str = str.Trim();
             if (str.Length > 0)
-                Logger.er(ResourceStrings.GetString(-194184565) + e.Data);
+                Logger.Info(ResourceStrings.GetString(-194184565) + e.Data);
 
             if (outputHandler != null)
                 outputHandler(true, str);
@@ -367,7 +367,7 @@ public sealed class ProcessRunner
 
         if (!IsProcessActive())
         {
-            Logger.en(ResourceStrings.GetString(-194184526));
+            Logger.Warning(ResourceStrings.GetString(-194184526));
             return false;
         }
 
@@ -382,7 +382,7 @@ public sealed class ProcessRunner
             }
         }
 
-        Logger.er(ResourceStrings.GetString(-194184885) + bOk.ToString());
+        Logger.Info(ResourceStrings.GetString(-194184885) + bOk.ToString());
         return bOk;
     }
 
@@ -402,7 +402,7 @@ public sealed class ProcessRunner
         isRunning = false;
         endTime = DateTime.Now;
 
-        Logger.er(ResourceStrings.GetString(-194184933) + GetElapsed().TotalMilliseconds.ToString(ResourceStrings.GetString(-194184393)) + ResourceStrings.GetString(-194184619));
+        Logger.Info(ResourceStrings.GetString(-194184933) + GetElapsed().TotalMilliseconds.ToString(ResourceStrings.GetString(-194184393)) + ResourceStrings.GetString(-194184619));
         if (outputHandler != null)
             outputHandler(false, string.Empty);
 

@@ -82,7 +82,7 @@ public class HelperTests
         try
         {
             string shown = TestSupport.Console(() => new LogFacade().WriteEntry("first entry", false));
-            Logger.em("second entry");
+            Logger.Error("second entry");
             file.Close();
 
             Assert.Contains("first entry", shown);
