@@ -3,9 +3,9 @@ using System.Text;
 
 public static class ConsoleLog
 {
-    private static bool dtLastCheck = false;
-    private static int emuIdent = 0;
-    private static string cbArg = string.Empty;
+    private static bool configured = false;
+    private static int level = 0;
+    private static string category = string.Empty;
 
     public static void Write(string Message)
     {
@@ -22,29 +22,29 @@ public static class ConsoleLog
         Console.WriteLine(Message);
     }
 
-    public static void Configure(int ident, object emufn)
+    public static void Configure(int newLevel, object newCategory)
     {
-        if (!dtLastCheck)
+        if (!configured)
         {
-            dtLastCheck = true;
-            emuIdent = ident;
-            cbArg = (string)emufn;
+            configured = true;
+            level = newLevel;
+            category = (string)newCategory;
         }
     }
 
     public static bool IsConfigured()
     {
-        return dtLastCheck;
+        return configured;
     }
 
     public static int GetLevel()
     {
-        return emuIdent;
+        return level;
     }
 
     public static string GetCategory()
     {
-        return cbArg;
+        return category;
     }
 
     public static void WriteMessage(int ident, string message)
