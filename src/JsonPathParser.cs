@@ -55,7 +55,7 @@ public sealed partial class JsonPathParser
     /* Set while tokens are only counted, not stored */
     private int countOnly;
     private ParserState myJPI = new ParserState();
-    bool ignoreNextComma = true;
+    bool expectKey = true;
     int iLevelsDeep;
 
 
@@ -67,9 +67,9 @@ public sealed partial class JsonPathParser
     {
     }
 
-    public string GetErrorText(int iTokentype)
+    public string GetKindText(int kind)
     {
-        switch(iTokentype)
+        switch(kind)
         {
             case (int)NodeKind.TypeNull:
                 return ResourceStrings.GetString(-194183827);
@@ -143,28 +143,28 @@ public sealed partial class JsonPathParser
         token.Start = start;
         token.End = end;
         token.ChildCount = 0;
-        // ignoreNextComma flips on each filled token outside an array, so inside an object strings
+        // expectKey flips on each filled token outside an array, so inside an object strings
         // alternate between key (Member) and value. Braces and ']' reset it to true, which makes
         // the first string after '{', '}' or ']' a key.
         if (countOnly == 0 && myJPI.LastParent >= 0 && tokens_list[myJPI.LastParent].Kind == NodeKind.Array)
         {
             return;
         }
-        if (token.Kind == NodeKind.String && ignoreNextComma)
+        if (token.Kind == NodeKind.String && expectKey)
         {
             token.Kind = NodeKind.Member;
         }
-        if (ignoreNextComma)
+        if (expectKey)
         {
-            ignoreNextComma = false;
+            expectKey = false;
             return;
         }
-        ignoreNextComma = true;
+        expectKey = true;
     }
 
     ParseResult parsePrimitive()
     {
-        JsonNode totObj = null;
+        JsonNode token = null;
         int start = 0;
         char ch = '\0';
         bool exitLoop = false;
@@ -203,8 +203,8 @@ public sealed partial class JsonPathParser
             return ParseResult.JSON_ERROR_PART;
         }
 
-        totObj = allocateToken();
-        if (totObj == null)
+        token = allocateToken();
+        if (token == null)
         {
             myJPI.Position = start;
             return ParseResult.JSON_ERROR_NOMEM;
@@ -212,8 +212,8 @@ public sealed partial class JsonPathParser
         /* Primitive token */
         // Back one position to grab valid character
         myJPI.Position--;
-        fillToken(ref totObj, NodeKind.TypeNull, start, myJPI.Position);
-        totObj.Parent = myJPI.LastParent;
+        fillToken(ref token, NodeKind.TypeNull, start, myJPI.Position);
+        token.Parent = myJPI.LastParent;
         // Back down once more so the delimiter is handled by the caller
         myJPI.Position--;
         return ParseResult.JSON_SUCCESS;
@@ -323,7 +323,7 @@ public sealed partial class JsonPathParser
         ParseResult result;
         JsonNode token = null;
         iLevelsDeep = 0;
-        ignoreNextComma = true;
+        expectKey = true;
         jsonString = js;
         // A new list is made on every parse, so tokens from an earlier call are dropped; the
         // callers reset the cursor first.
@@ -365,7 +365,7 @@ public sealed partial class JsonPathParser
                     if (ch == '{')
                     {
                         iLevelsDeep++;
-                        ignoreNextComma = true;
+                        expectKey = true;
                     }
                     token.Start = myJPI.Position;
                     // The new container becomes the parent of later tokens. This index is only
@@ -429,11 +429,11 @@ public sealed partial class JsonPathParser
                     if (ch == '}' && iLevelsDeep > 0)
                     {
                         iLevelsDeep--;
-                        ignoreNextComma = true;
+                        expectKey = true;
                     }
                     if (ch == ']')
                     {
-                        ignoreNextComma = true;
+                        expectKey = true;
                     }
                     break;
 
@@ -567,9 +567,7 @@ public sealed partial class JsonPathParser
     {
         JsonNode token;
         bool found = false;
-        List<string> retStringList = new List<string>();
-        retStringList = Query(strPath, out token, true, false, out found);
-        return retStringList;
+        return Query(strPath, out token, true, false, out found);
     }
 
     public int CountMatches(string strPath)
@@ -875,7 +873,7 @@ public sealed partial class JsonPathParser
             string s = ResourceStrings.GetString(-194183754) +
                 i.ToString(ResourceStrings.GetString(-194183747)) +
                 ResourceStrings.GetString(-194183765) +
-                string.Format(ResourceStrings.GetString(-194184111), GetErrorText((int)token.Kind)) +
+                string.Format(ResourceStrings.GetString(-194184111), GetKindText((int)token.Kind)) +
                 ResourceStrings.GetString(-194190956) +
                 token.Start.ToString(ResourceStrings.GetString(-194183747)) +
                 ResourceStrings.GetString(-194184125) +

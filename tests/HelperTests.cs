@@ -191,7 +191,7 @@ public class HelperTests
         string[] lines = TestSupport.Console(parser.PrintNodes).Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
 
         Assert.Equal(6, lines.Length);
-        Assert.Contains(parser.GetErrorText((int)JsonPathParser.NodeKind.Array), lines[3]);
+        Assert.Contains(parser.GetKindText((int)JsonPathParser.NodeKind.Array), lines[3]);
         Assert.EndsWith("b", lines[5]);
     }
 }
