@@ -7,10 +7,10 @@ public sealed partial class ArgumentParser
 	/// Adds an entry and its name
 	/// </summary>
 	/// <param name="entry">Entry to add</param>
-	private static void AddMediaTitle(RoutePattern entry)
+	private static void AddEntry(RoutePattern entry)
 	{
-		_mediaTitlesList.Add(entry);
-		_titlesList.Add(entry.Name);
+		_entries.Add(entry);
+		_entryNames.Add(entry.Name);
 	}
 
 	/// <summary>
@@ -19,7 +19,7 @@ public sealed partial class ArgumentParser
 	/// <param name="index">0 for help, 1 for version</param>
 	internal static bool IsEnabled(int index)
 	{
-		return _mediaTitlesList[index].IsEnabled;
+		return _entries[index].IsEnabled;
 	}
 
 	/// <summary>
@@ -35,7 +35,7 @@ public sealed partial class ArgumentParser
 		CommandArgs result = new CommandArgs(true);
 		string name = null;
 
-		foreach (RoutePattern entry in _mediaTitlesList)
+		foreach (RoutePattern entry in _entries)
 		{
 			entry.IsEnabled = false;
 		}
@@ -55,7 +55,7 @@ public sealed partial class ArgumentParser
 
 			name = option.Groups[1].Value.ToLower();
 			result.SetValue(name, option.Groups[2].Value);
-			foreach (RoutePattern entry in _mediaTitlesList)
+			foreach (RoutePattern entry in _entries)
 			{
 				if (entry.Name == name || entry.Path == name)
 				{

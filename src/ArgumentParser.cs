@@ -9,12 +9,12 @@ public sealed partial class ArgumentParser
 	/// <summary>
 	/// Patterns list
 	/// </summary>
-	private static List<RoutePattern> _mediaTitlesList = new List<RoutePattern>();
+	private static List<RoutePattern> _entries = new List<RoutePattern>();
 
 	/// <summary>
 	/// List of names
 	/// </summary>
-	private static List<string> _titlesList = new List<string>();
+	private static List<string> _entryNames = new List<string>();
 
 	/// <summary>
 	/// Log message handler
@@ -38,17 +38,17 @@ public sealed partial class ArgumentParser
 	{
 		// The variable is reused, but each call gets its own new RoutePattern, so the two entries
 		// never share an object.
-		RoutePattern _mt;
+		RoutePattern entry;
 
 		// Built-in entries start disabled, with no items and an empty suffix; only the name, path
 		// and prefix come from resource strings.
-		_mt = new RoutePattern(ResourceStrings.GetString(-194190467), ResourceStrings.GetString(-194190486), false, null, string.Empty, ResourceStrings.GetString(-194190574));
-		AddMediaTitle(_mt);
+		entry = new RoutePattern(ResourceStrings.GetString(-194190467), ResourceStrings.GetString(-194190486), false, null, string.Empty, ResourceStrings.GetString(-194190574));
+		AddEntry(entry);
 
 		// This runs once per process, in the static constructor, so the built-in entries exist
 		// before any other member of the class is used.
-		_mt = new RoutePattern(ResourceStrings.GetString(-194190588), ResourceStrings.GetString(-194190538), false, null, string.Empty, ResourceStrings.GetString(-194190530));
-		AddMediaTitle(_mt);
+		entry = new RoutePattern(ResourceStrings.GetString(-194190588), ResourceStrings.GetString(-194190538), false, null, string.Empty, ResourceStrings.GetString(-194190530));
+		AddEntry(entry);
 	}
 
 	/// <summary>
