@@ -54,44 +54,44 @@ internal sealed class Program
   {
     // The multipart boundary is built from the current tick count, so each request gets a
     // different boundary.
-    string str1 = ResourceStrings.GetString(-194197978) + DateTime.Now.Ticks.ToString(ResourceStrings.GetString(-194197820));
-    byte[] bytes1 = Encoding.ASCII.GetBytes(ResourceStrings.GetString(-194197812) + str1 + ResourceStrings.GetString(-194189487));
+    string boundary = ResourceStrings.GetString(-194197978) + DateTime.Now.Ticks.ToString(ResourceStrings.GetString(-194197820));
+    byte[] boundaryBytes = Encoding.ASCII.GetBytes(ResourceStrings.GetString(-194197812) + boundary + ResourceStrings.GetString(-194189487));
     sc = HttpStatusCode.OK;
     HttpWebRequest httpWebRequest = (HttpWebRequest) WebRequest.Create(url);
-    httpWebRequest.ContentType = ResourceStrings.GetString(-194197767) + str1;
+    httpWebRequest.ContentType = ResourceStrings.GetString(-194197767) + boundary;
     httpWebRequest.Method = ResourceStrings.GetString(-194197860);
     httpWebRequest.KeepAlive = true;
     httpWebRequest.Credentials = CredentialCache.DefaultCredentials;
     using Stream requestStream = httpWebRequest.GetRequestStream();
     string format = ResourceStrings.GetString(-194197879);
-    foreach (string index in nvc.Keys)
+    foreach (string name in nvc.Keys)
     {
       // The boundary line is written before every form field and again before the file part;
-      // bytes4 closes the body with the final boundary.
-      requestStream.Write(bytes1, 0, bytes1.Length);
-      string s = string.Format(format, (object) index, (object) nvc[index]);
-      byte[] bytes2 = Encoding.UTF8.GetBytes(s);
-      requestStream.Write(bytes2, 0, bytes2.Length);
+      // trailerBytes closes the body with the final boundary.
+      requestStream.Write(boundaryBytes, 0, boundaryBytes.Length);
+      string field = string.Format(format, name, nvc[name]);
+      byte[] fieldBytes = Encoding.UTF8.GetBytes(field);
+      requestStream.Write(fieldBytes, 0, fieldBytes.Length);
     }
-    requestStream.Write(bytes1, 0, bytes1.Length);
-    string s1 = string.Format(ResourceStrings.GetString(-194198207), (object) paramName, (object) file, (object) contentType);
-    byte[] bytes3 = Encoding.UTF8.GetBytes(s1);
-    requestStream.Write(bytes3, 0, bytes3.Length);
+    requestStream.Write(boundaryBytes, 0, boundaryBytes.Length);
+    string fileHeader = string.Format(ResourceStrings.GetString(-194198207), paramName, file, contentType);
+    byte[] fileHeaderBytes = Encoding.UTF8.GetBytes(fileHeader);
+    requestStream.Write(fileHeaderBytes, 0, fileHeaderBytes.Length);
     using FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read);
     byte[] buffer = new byte[4096];
     int count;
     while ((count = fileStream.Read(buffer, 0, buffer.Length)) != 0)
       requestStream.Write(buffer, 0, count);
     fileStream.Close();
-    byte[] bytes4 = Encoding.ASCII.GetBytes(ResourceStrings.GetString(-194197812) + str1 + ResourceStrings.GetString(-194198215));
-    requestStream.Write(bytes4, 0, bytes4.Length);
+    byte[] trailerBytes = Encoding.ASCII.GetBytes(ResourceStrings.GetString(-194197812) + boundary + ResourceStrings.GetString(-194198215));
+    requestStream.Write(trailerBytes, 0, trailerBytes.Length);
     requestStream.Close();
-    WebResponse webResponse = (WebResponse) null;
-    string str2 = string.Empty;
+    WebResponse webResponse = null;
+    string reply = string.Empty;
     try
     {
       webResponse = httpWebRequest.GetResponse();
-      str2 = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
+      reply = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
       webResponse.Close();
     }
     catch (Exception ex)
@@ -112,16 +112,16 @@ internal sealed class Program
       if (webResponse != null)
       {
         webResponse.Close();
-        webResponse = (WebResponse) null;
+        webResponse = null;
       }
     }
     finally
     {
-      httpWebRequest = (HttpWebRequest) null;
+      httpWebRequest = null;
     }
     // Returns an empty string when the request fails, and sc keeps OK unless a message test
     // matched. Callers treat empty as failure.
-    return str2;
+    return reply;
   }
 
   /// <summary>
@@ -237,16 +237,16 @@ internal sealed class Program
         basePath += MachineProfile.GetSeparator();
       registration.SetBasePath(basePath);
     }
-    string str4 = Program.commandArgs.GetValue(ResourceStrings.GetString(-194198380), string.Empty);
-    if (!string.IsNullOrEmpty(str4))
+    string workingDirectory = Program.commandArgs.GetValue(ResourceStrings.GetString(-194198380), string.Empty);
+    if (!string.IsNullOrEmpty(workingDirectory))
     {
       // Only one trailing backslash is removed before the working directory changes. A failure to
       // change it gives exit code 1.
-      if (str4[str4.Length - 1] == '\\')
-        str4 = str4.Substring(0, str4.Length - 1);
+      if (workingDirectory[workingDirectory.Length - 1] == '\\')
+        workingDirectory = workingDirectory.Substring(0, workingDirectory.Length - 1);
       try
       {
-        Directory.SetCurrentDirectory(str4);
+        Directory.SetCurrentDirectory(workingDirectory);
       }
       catch (Exception ex)
       {
@@ -377,17 +377,17 @@ internal sealed class Program
         // At most two upload attempts: the loop runs while attempt < 2 and no reply text has been
         // kept.
         int attempt = 0;
-        string str5;
+        string reply;
         do
         {
-          str5 = string.Empty;
+          reply = string.Empty;
           try
           {
-            str5 = Program.UploadFile(serviceUrl + query, folder, ResourceStrings.GetString(-194197046), ResourceStrings.GetString(-194197004), nvc, out sc);
+            reply = Program.UploadFile(serviceUrl + query, folder, ResourceStrings.GetString(-194197046), ResourceStrings.GetString(-194197004), nvc, out sc);
           }
           catch (Exception)
           {
-            str5 = string.Empty;
+            reply = string.Empty;
           }
           if (attempt == 0)
           {
@@ -399,25 +399,25 @@ internal sealed class Program
                 attempt = 999;
                 break;
               default:
-                if (str5 == string.Empty || str5.IndexOf(ResourceStrings.GetString(-194198028)) > 0)
+                if (reply == string.Empty || reply.IndexOf(ResourceStrings.GetString(-194198028)) > 0)
                 {
                   serviceUrl = ResourceStrings.GetString(-194197020);
-                  str5 = string.Empty;
+                  reply = string.Empty;
                 }
                 break;
             }
           }
           ++attempt;
         }
-        while (attempt < 2 && str5 == string.Empty);
+        while (attempt < 2 && reply == string.Empty);
         // A reply counts as a key file only if it is longer than 250 characters and both markers
         // occur after its first character, because IndexOf must return more than 0; otherwise the
         // status code is turned into an exit code.
-        if (str5.Length > 250 && str5.IndexOf(ResourceStrings.GetString(-194197109)) > 0 && str5.IndexOf(ResourceStrings.GetString(-194197066)) > 0)
+        if (reply.Length > 250 && reply.IndexOf(ResourceStrings.GetString(-194197109)) > 0 && reply.IndexOf(ResourceStrings.GetString(-194197066)) > 0)
         {
           string path = account + ResourceStrings.GetString(-194187494);
           Program.Log(false, ResourceStrings.GetString(-194197087) + path + ResourceStrings.GetString(-194191234));
-          File.WriteAllText(path, str5);
+          File.WriteAllText(path, reply);
           result = 0;
         }
         else
