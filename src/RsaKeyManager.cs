@@ -114,28 +114,28 @@ public sealed class RsaKeyManager
     public string EncryptMessage(string sender, string recipient, string message, bool includeSenderKey, bool sign, out byte[] packed)
     {
         packed = new byte[1];
-        bool xyIsBlock = false;
+        bool recipientIsKey = false;
         if (recipient.IndexOf(ResourceStrings.GetString(-194187102)) == 0)
-            xyIsBlock = true;
+            recipientIsKey = true;
         else if (!File.Exists(GetPrivateDirFile(recipient)))
             return string.Empty;
 
         RSACryptoServiceProvider rSACryptoServiceProvider = new RSACryptoServiceProvider(1024);
-        var publicKey_parts = rSACryptoServiceProvider.ExportParameters(false);
-        if (xyIsBlock)
-            publicKey_parts.Modulus = ParseModulus(recipient);
+        var keyParameters = rSACryptoServiceProvider.ExportParameters(false);
+        if (recipientIsKey)
+            keyParameters.Modulus = ParseModulus(recipient);
         else
-            publicKey_parts.Modulus = ReadModulusFromFile(GetPrivateDirFile(recipient));
-        rSACryptoServiceProvider.ImportParameters(publicKey_parts);
+            keyParameters.Modulus = ReadModulusFromFile(GetPrivateDirFile(recipient));
+        rSACryptoServiceProvider.ImportParameters(keyParameters);
 
-        string update_sig = string.Empty;
+        string senderKey = string.Empty;
         if (includeSenderKey)
         {
             if (string.IsNullOrEmpty(sender))
                 return string.Empty;
             if (!File.Exists(GetPrivateDirFile(sender)))
                 return string.Empty;
-            update_sig = File.ReadAllText(GetPrivateDirFile(sender));
+            senderKey = File.ReadAllText(GetPrivateDirFile(sender));
         }
 
         byte[] plainBytes = enc.GetBytes(message);
@@ -170,18 +170,17 @@ public sealed class RsaKeyManager
         packedBytes.AddRange(encryptedData);
         packed = packedBytes.ToArray();
 
-        string str = ResourceStrings.GetString(-194185386);
-        string str2 = ResourceStrings.GetString(-194185380) + sender + str;
+        string fieldEnd = ResourceStrings.GetString(-194185386);
+        string text = ResourceStrings.GetString(-194185380) + sender + fieldEnd;
         if (includeSenderKey)
         {
-            str2 = str2 + ResourceStrings.GetString(-194185353) + update_sig + str;
+            text = text + ResourceStrings.GetString(-194185353) + senderKey + fieldEnd;
         }
-        string text = str2;
-        text = text + ResourceStrings.GetString(-194185371) + DateTime.Now.ToUniversalTime().ToString(ResourceStrings.GetString(-194185445)) + str;
-        text = text + ResourceStrings.GetString(-194185423) + Convert.ToBase64String(packedBytes.ToArray()) + str;
+        text = text + ResourceStrings.GetString(-194185371) + DateTime.Now.ToUniversalTime().ToString(ResourceStrings.GetString(-194185445)) + fieldEnd;
+        text = text + ResourceStrings.GetString(-194185423) + Convert.ToBase64String(packedBytes.ToArray()) + fieldEnd;
         if (sign && encryptedSig != null)
         {
-            text = text + ResourceStrings.GetString(-194185433) + Convert.ToBase64String(encryptedSig) + str;
+            text = text + ResourceStrings.GetString(-194185433) + Convert.ToBase64String(encryptedSig) + fieldEnd;
         }
         text += ResourceStrings.GetString(-194185259);
 
@@ -371,8 +370,7 @@ public sealed class RsaKeyManager
 
     private string ReadModulusText(string path)
     {
-        string result = ReadTagFromFile(path, ResourceStrings.GetString(-194186204));
-        return result;
+        return ReadTagFromFile(path, ResourceStrings.GetString(-194186204));
     }
 
     private byte[] ReadModulusFromFile(string path)
@@ -407,15 +405,14 @@ public sealed class RsaKeyManager
 
     private string ReadTagFromFile(string path, string tag)
     {
-        string str2 = string.Empty;
+        string content = string.Empty;
 
         if (path.IndexOf(keyPath) >= 0)
-            str2 = File.ReadAllText(path);
+            content = File.ReadAllText(path);
         else
-            str2 = File.ReadAllText(keyPath + path);
+            content = File.ReadAllText(keyPath + path);
 
-        var str = ExtractTag(str2, tag);
-        return str;
+        return ExtractTag(content, tag);
     }
 
     private string ExtractTag(string text, string tag)
@@ -424,11 +421,11 @@ public sealed class RsaKeyManager
         string openTag = ResourceStrings.GetString(-194190600) + tag + ResourceStrings.GetString(-194190612);
         string closeTag = ResourceStrings.GetString(-194186004) + tag + ResourceStrings.GetString(-194190612);
 
-        int num = text.IndexOf(openTag);
-        int num2 = text.IndexOf(closeTag);
-        var text3 = string.Empty;
-        if (num >= 0 && num2 - num > 100)
-            text3 = text.Substring(num + openTag.Length, num2 - (num + openTag.Length));
-        return text3;
+        int start = text.IndexOf(openTag);
+        int end = text.IndexOf(closeTag);
+        var value = string.Empty;
+        if (start >= 0 && end - start > 100)
+            value = text.Substring(start + openTag.Length, end - (start + openTag.Length));
+        return value;
     }
 }
