@@ -671,43 +671,33 @@ public sealed class LicenseHelper
     {
       if (addSeparator)
       {
-        string current = json;
-        json = current + ResourceStrings.GetString(-194188948);
+        json = json + ResourceStrings.GetString(-194188948);
       }
-      string withIndent = json;
-      json = withIndent + JsonPathParser.MapKeyword(indent);
-      withIndent = json;
-      string header = withIndent;
+      json = json + JsonPathParser.MapKeyword(indent);
       string[] parts = new string[5];
-      parts[0] = header;
+      parts[0] = json;
       parts[1] = ResourceStrings.GetString(-194189029);
       parts[2] = name;
       parts[3] = ResourceStrings.GetString(-194189054);
       parts[4] = JsonPathParser.MapKeyword(indent);
-      header = string.Concat(parts);
-      json = header;
+      json = string.Concat(parts);
       bool needsComma = false;
       foreach (ReportItem item in restrictions)
       {
         // Comma goes before every item but the first.
         if (needsComma)
         {
-          string beforeComma = json;
-          json = beforeComma + ResourceStrings.GetString(-194191036) + JsonPathParser.MapKeyword(indent);
+          json = json + ResourceStrings.GetString(-194191036) + JsonPathParser.MapKeyword(indent);
         }
-        string beforeItem = json;
-        json = beforeItem + ResourceStrings.GetString(-194189043);
+        json = json + ResourceStrings.GetString(-194189043);
         JsonPathParser.AppendField(false, ref json, ResourceStrings.GetString(-194189000), item.Name, string.Empty);
         JsonPathParser.AppendField(true, ref json, ResourceStrings.GetString(-194189017), item.Required.ToString().ToLower(), string.Empty);
         JsonPathParser.AppendField(true, ref json, ResourceStrings.GetString(-194190538), item.Value, string.Empty);
-        string afterItem = json;
-        json = afterItem + ResourceStrings.GetString(-194189009);
+        json = json + ResourceStrings.GetString(-194189009);
         needsComma = true;
       }
-      string beforeEnd = json;
-      json = beforeEnd + JsonPathParser.MapKeyword(indent);
-      string beforeClose = json;
-      json = beforeClose + ResourceStrings.GetString(-194188842);
+      json = json + JsonPathParser.MapKeyword(indent);
+      json = json + ResourceStrings.GetString(-194188842);
     }
   }
 
@@ -882,8 +872,7 @@ public sealed class LicenseHelper
 	    }
 	    JsonPathParser.AppendField(true, ref json, ResourceStrings.GetString(-194189111), info.City, indent);
 	    JsonPathParser.AppendField(true, ref json, ResourceStrings.GetString(-194189061), info.Country, indent);
-	    string body = json;
-	    json = body + ResourceStrings.GetString(-194189009);
+	    json = json + ResourceStrings.GetString(-194189009);
 	    return json;
   }
 }
