@@ -137,9 +137,9 @@ internal sealed class Program
   }
 
   /// <summary>
-  /// isDebug is ignored; every message goes to standard output.
+  /// isError is ignored; every message goes to standard output.
   /// </summary>
-  private static void Log(bool isDebug, string s)
+  private static void Log(bool isError, string s)
   {
     Console.WriteLine(s);
   }
