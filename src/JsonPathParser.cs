@@ -54,7 +54,7 @@ public sealed partial class JsonPathParser
     private int iSquareBrackets;
     /* Set while tokens are only counted, not stored */
     private int countOnly;
-    private ParserState myJPI = new ParserState();
+    private ParserState state = new ParserState();
     bool expectKey = true;
     int iLevelsDeep;
 
@@ -88,9 +88,9 @@ public sealed partial class JsonPathParser
 
     public void Reset()
     {
-        myJPI.Position = 0;
-        myJPI.NodesCreated = 0;
-        myJPI.LastParent = -1;
+        state.Position = 0;
+        state.NodesCreated = 0;
+        state.LastParent = -1;
         iBrackets = 0;
         iSquareBrackets = 0;
         countOnly = 0;
@@ -125,7 +125,7 @@ public sealed partial class JsonPathParser
         }
         // Counted in both passes; in storing mode it equals the list size, which container
         // handling relies on.
-        myJPI.NodesCreated++;
+        state.NodesCreated++;
         token.End = -1;
         token.Start = -1;
         token.ChildCount = 0;
@@ -146,7 +146,7 @@ public sealed partial class JsonPathParser
         // expectKey flips on each filled token outside an array, so inside an object strings
         // alternate between key (Member) and value. Braces and ']' reset it to true, which makes
         // the first string after '{', '}' or ']' a key.
-        if (countOnly == 0 && myJPI.LastParent >= 0 && tokens_list[myJPI.LastParent].Kind == NodeKind.Array)
+        if (countOnly == 0 && state.LastParent >= 0 && tokens_list[state.LastParent].Kind == NodeKind.Array)
         {
             return;
         }
@@ -168,13 +168,13 @@ public sealed partial class JsonPathParser
         int start = 0;
         char ch = '\0';
         bool exitLoop = false;
-        start = myJPI.Position;
+        start = state.Position;
 
         // Scanning stops at a delimiter or end of text; without a delimiter the value may be cut
         // off, so JSON_ERROR_PART is returned.
-        while (myJPI.Position < jsonString.Length && jsonString[myJPI.Position] != '\0' && !exitLoop)
+        while (state.Position < jsonString.Length && jsonString[state.Position] != '\0' && !exitLoop)
         {
-            ch = jsonString[myJPI.Position];
+            ch = jsonString[state.Position];
 
             switch (ch)
             {
@@ -191,31 +191,31 @@ public sealed partial class JsonPathParser
             // If this is an invalid character
             if ((ch < 32 || ch >= 127) && exitLoop == false)
             {
-                myJPI.Position = start;
+                state.Position = start;
                 return ParseResult.JSON_ERROR_INVAL;
             }
-            myJPI.Position++;
+            state.Position++;
         }
 
         if (exitLoop == false)
         {
-            myJPI.Position = start;
+            state.Position = start;
             return ParseResult.JSON_ERROR_PART;
         }
 
         token = allocateToken();
         if (token == null)
         {
-            myJPI.Position = start;
+            state.Position = start;
             return ParseResult.JSON_ERROR_NOMEM;
         }
         /* Primitive token */
         // Back one position to grab valid character
-        myJPI.Position--;
-        fillToken(ref token, NodeKind.TypeNull, start, myJPI.Position);
-        token.Parent = myJPI.LastParent;
+        state.Position--;
+        fillToken(ref token, NodeKind.TypeNull, start, state.Position);
+        token.Parent = state.LastParent;
         // Back down once more so the delimiter is handled by the caller
-        myJPI.Position--;
+        state.Position--;
         return ParseResult.JSON_SUCCESS;
     }
 
@@ -223,34 +223,34 @@ public sealed partial class JsonPathParser
     {
         JsonNode token = null;
         char ch = '\0';
-        int start = myJPI.Position;
-        myJPI.Position++;
+        int start = state.Position;
+        state.Position++;
 
-        while (myJPI.Position < jsonString.Length && jsonString[myJPI.Position] != '\0')
+        while (state.Position < jsonString.Length && jsonString[state.Position] != '\0')
         {
-            ch = jsonString[myJPI.Position];
+            ch = jsonString[state.Position];
             if (ch == '"')
             {
                 token = allocateToken();
                 if (token == null)
                 {
-                    myJPI.Position = start;
+                    state.Position = start;
                     return ParseResult.JSON_ERROR_NOMEM;
                 }
                 // Start skips the opening quote and End points at the closing quote, so the text
                 // holds no quotes and escapes stay raw.
-                fillToken(ref token, NodeKind.String, start + 1, myJPI.Position);
-                token.Parent = myJPI.LastParent;
+                fillToken(ref token, NodeKind.String, start + 1, state.Position);
+                token.Parent = state.LastParent;
                 return ParseResult.JSON_SUCCESS;
             }
             if (ch == '\\')
             {
-                myJPI.Position++;
-                if (myJPI.Position >= jsonString.Length)
+                state.Position++;
+                if (state.Position >= jsonString.Length)
                 {
                     break;
                 }
-                switch (jsonString[myJPI.Position])
+                switch (jsonString[state.Position])
                 {
                     case '"':
                     case '/':
@@ -263,13 +263,13 @@ public sealed partial class JsonPathParser
                     case 'u':
                         break;
                     default:
-                        myJPI.Position = start;
+                        state.Position = start;
                         return ParseResult.JSON_ERROR_INVAL;
                 }
             }
-            myJPI.Position++;
+            state.Position++;
         }
-        myJPI.Position = start;
+        state.Position = start;
         return ParseResult.JSON_ERROR_PART;
     }
 
@@ -280,7 +280,7 @@ public sealed partial class JsonPathParser
 
     public int TokenCount()
     {
-        return myJPI.NodesCreated;
+        return state.NodesCreated;
     }
 
     public JsonNode[] GetNodes()
@@ -299,7 +299,7 @@ public sealed partial class JsonPathParser
         countOnly = 1;
         ParseResult result = parse(1, js);
         countOnly = 0;
-        count = myJPI.NodesCreated++;
+        count = state.NodesCreated++;
         Reset();
         return result;
     }
@@ -329,9 +329,9 @@ public sealed partial class JsonPathParser
         // callers reset the cursor first.
         tokens_list = new List<JsonNode>();
 
-        while (myJPI.Position < js.Length)
+        while (state.Position < js.Length)
         {
-            char ch = jsonString[myJPI.Position];
+            char ch = jsonString[state.Position];
             NodeKind kind;
 
             switch (ch)
@@ -351,15 +351,15 @@ public sealed partial class JsonPathParser
                     {
                         iSquareBrackets++;
                     }
-                    if (myJPI.LastParent != -1)
+                    if (state.LastParent != -1)
                     {
                         if (pass == 0)
                         {
                             // Only objects raise iLevelsDeep; arrays keep their parent's depth,
                             // and Query relies on that.
-                            tokens_list[myJPI.LastParent].ChildCount++;
+                            tokens_list[state.LastParent].ChildCount++;
                         }
-                        token.Parent = myJPI.LastParent;
+                        token.Parent = state.LastParent;
                     }
                     token.Kind = ch == '{' ? NodeKind.Object : NodeKind.Array;
                     if (ch == '{')
@@ -367,10 +367,10 @@ public sealed partial class JsonPathParser
                         iLevelsDeep++;
                         expectKey = true;
                     }
-                    token.Start = myJPI.Position;
+                    token.Start = state.Position;
                     // The new container becomes the parent of later tokens. This index is only
                     // valid when tokens are stored.
-                    myJPI.LastParent = myJPI.NodesCreated - 1;
+                    state.LastParent = state.NodesCreated - 1;
                     break;
 
                 case '}':
@@ -384,7 +384,7 @@ public sealed partial class JsonPathParser
                         }
                     }
                     kind = ch == '}' ? NodeKind.Object : NodeKind.Array;
-                    if (myJPI.NodesCreated < 1)
+                    if (state.NodesCreated < 1)
                     {
                         return ParseResult.JSON_ERROR_INVAL;
                     }
@@ -399,7 +399,7 @@ public sealed partial class JsonPathParser
                     if (pass == 0)
                     {
                         // Find the innermost container that is still open and close it
-                        token = tokens_list[myJPI.NodesCreated - 1];
+                        token = tokens_list[state.NodesCreated - 1];
                         while (true)
                         {
                             if (token.Start != -1 && token.End == -1)
@@ -410,8 +410,8 @@ public sealed partial class JsonPathParser
                                 }
                                 // End is one past the closing bracket, so the container text
                                 // includes both brackets.
-                                token.End = myJPI.Position + 1;
-                                myJPI.LastParent = token.Parent;
+                                token.End = state.Position + 1;
+                                state.LastParent = token.Parent;
                                 break;
                             }
                             if (token.Parent == -1)
@@ -443,9 +443,9 @@ public sealed partial class JsonPathParser
                     {
                         return result;
                     }
-                    if (myJPI.LastParent != -1 && pass == 0)
+                    if (state.LastParent != -1 && pass == 0)
                     {
-                        tokens_list[myJPI.LastParent].ChildCount++;
+                        tokens_list[state.LastParent].ChildCount++;
                     }
                     break;
 
@@ -468,9 +468,9 @@ public sealed partial class JsonPathParser
                     {
                         return result;
                     }
-                    if (myJPI.LastParent != -1 && pass == 0)
+                    if (state.LastParent != -1 && pass == 0)
                     {
-                        tokens_list[myJPI.LastParent].ChildCount++;
+                        tokens_list[state.LastParent].ChildCount++;
                     }
                     break;
 
@@ -485,13 +485,13 @@ public sealed partial class JsonPathParser
                 default:
                     return ParseResult.JSON_ERROR_INVAL;
             }
-            myJPI.Position++;
+            state.Position++;
         }
 
         if (pass == 0)
         {
             // Any container left open means the data was cut short
-            for (int i = myJPI.NodesCreated - 1; i >= 0; i--)
+            for (int i = state.NodesCreated - 1; i >= 0; i--)
             {
                 if (tokens_list[i].Start != -1 && tokens_list[i].End == -1)
                 {
