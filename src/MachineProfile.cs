@@ -3,14 +3,14 @@ using System.Security.Cryptography;
 using System.Text;
 
 /// <summary>
-/// Machine profile names
+/// Facts of this machine
 /// </summary>
 public static class MachineProfile
 {
 	/// <summary>
-	/// Known names
+	/// Files whose contents describe this machine
 	/// </summary>
-	private static string[] _names = new string[]
+	private static string[] _files = new string[]
 	{
 		ResourceStrings.GetString(-194190045),
 		ResourceStrings.GetString(-194189857),
@@ -32,7 +32,7 @@ public static class MachineProfile
 	public static string GetHardwareId()
 	{
 		StringBuilder facts = new StringBuilder();
-		foreach (string name in _names)
+		foreach (string name in _files)
 		{
 			if (File.Exists(name))
 			{
